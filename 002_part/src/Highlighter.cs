@@ -1,0 +1,331 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Crucible.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Swaps renderer materials between original, highlight, warning (red pulse) and glowy (green
+/// pulse) sets built once in Start.
+/// </summary>
+public class Highlighter : MonoBehaviour
+{
+    /// <summary>
+    /// Shared by every instance and used when OutlineOnly is set; it has to be assigned before any
+    /// Start runs.
+    /// </summary>
+    public static Shader HighlightShader;
+    public float OutlineWidth = 1f;
+	public Transform[] Targets;
+	public Color WarningColor;
+	public bool WarningOn;
+	private bool warningApplied;
+	public bool GlowyOn;
+	private bool glowyApplied;
+	public Color GlowyColor;
+	public bool OutlineOnly;
+	[SerializeField]
+    private Color highlightColor;
+	/// <summary>
+	/// Saved colors for PushColor and PopColor, so a temporary highlight color can be undone in
+	/// order.
+	/// </summary>
+	private Stack<Color> colorStack = new Stack<Color>();
+	public bool On
+	{
+		get
+		{
+			return on;
+		}
+		set
+		{
+			on = value;
+		}
+	}
+	public Color HighlightColor
+	{
+		get
+		{
+			return this.highlightColor;
+		}
+		set
+		{
+			this.highlightColor = value;
+		}
+	}
+	
+	[SerializeField]
+    private bool on = false;
+	private bool applied = false;
+	private Dictionary<Renderer, Pair<Material>[]> renderers;
+	private Dictionary<Renderer, Material[]> warningMaterials;
+	private Dictionary<Renderer, Material[]> glowyMaterials;
+
+	public bool RetainDiffuse = false;
+
+	/// <summary>
+	/// An object with an Area component gets pure red, others a softer red. Both are overwritten
+	/// here, so Inspector values for WarningColor and GlowyColor are ignored.
+	/// </summary>
+	private void Awake()
+	{
+		if (GetComponent<Area>() == null)
+		{
+			this.WarningColor = new Color(1f, 0.211f, 0.211f);
+		}
+		else
+		{
+			this.WarningColor = new Color(1f, 0f, 0f);
+		}
+		this.GlowyColor = new Color(0.3f, 1f, 0.4f);
+		this.renderers = new Dictionary<Renderer, Pair<Material>[]>();
+		this.warningMaterials = new Dictionary<Renderer, Material[]>();
+		this.glowyMaterials = new Dictionary<Renderer, Material[]>();
+	}
+
+	private void Start()
+	{
+		IEnumerable<Renderer> enumerable;
+		// An empty Targets array means every child renderer is collected. Targets must not be
+		// null.
+		if (this.Targets.Length == 0)
+		{
+			var componentsInChildren = GetComponentsInChildren<Renderer>();
+			enumerable = componentsInChildren;
+		}
+		else
+		{
+			enumerable = this.Targets.SelectMany(t => t.GetComponentsInChildren<Renderer>());
+		}
+		foreach (Renderer renderer in enumerable)
+		{
+			// Reading renderer.materials gives per-renderer instances, so the swaps below affect
+			// only this object.
+			Material[] materials = renderer.materials;
+			Pair<Material>[] array = new Pair<Material>[materials.Length];
+			Material[] array2 = new Material[materials.Length];
+			Material[] array3 = new Material[materials.Length];
+			for (int i = 0; i < materials.Length; i++)
+			{
+				Material material = materials[i];
+				Material material2 = materials[i];
+				Material material3 = materials[i];
+				// Only Diffuse and Specular materials, or any material under an Area, get
+				// replacement copies. Others keep the same material in all three slots, so
+				// swapping changes nothing for them.
+				if (materials[i].shader.name == "Diffuse" || materials[i].shader.name == "Specular" || GetComponent<Area>() != null)
+				{
+					material = new Material(materials[i]);
+					material2 = new Material(materials[i]);
+					material3 = new Material(materials[i]);
+
+					if(material.shader.name == "Transparent/Diffuse"){
+						material2.shader = Shader.Find("GrayscaleLolTransparent");
+						material3.shader = Shader.Find("GrayscaleLolTransparent");
+					}else{
+						material2.shader = Shader.Find("GrayscaleLol");
+						material3.shader = Shader.Find("GrayscaleLol");
+					}
+
+					// The pulsing shaders blend from _OtherColor at _Level 0 to the main color at
+					// _Level 1.
+					material2.SetColor("_OtherColor", material2.color);// original color
+					material2.color = this.WarningColor; // target color
+					material3.SetColor("_OtherColor", material3.color);
+					material3.color = this.GlowyColor;
+
+					material2.SetFloat("_Level", 0f);
+					material3.SetFloat("_Level", 0f);
+					// Transparent materials never get the outline shader. They fall to the
+					// flat-color branch.
+					if (OutlineOnly && !material.shader.name.Contains("Transparent"))
+					{
+						material.shader = Highlighter.HighlightShader;
+						material.SetColor("_OutlineColor", this.highlightColor);
+						// Outline width scales with field of view. For example, width 1 at fov 60
+						// gives 60 / 15000 = 0.004.
+						material.SetFloat("_Outline", this.OutlineWidth * Camera.mainCamera.fov / 15000f);
+						if (!this.RetainDiffuse)
+						{
+							material.color = Color.white;
+						}
+					}
+					else
+					{
+						// Removing the texture leaves a flat fill of the highlight color.
+						material.mainTexture = null;
+						material.color = this.highlightColor;
+					}
+				}
+				// First is the original material and Second is the highlight copy. Update compares
+				// them to find the copies it should retune.
+				array[i] = new Pair<Material>(materials[i], material);
+				array2[i] = material2;
+				array3[i] = material3;
+			}
+			// Add throws if the same renderer is collected twice, for example from overlapping
+			// Targets.
+			this.renderers.Add(renderer, array);
+			this.warningMaterials.Add(renderer, array2);
+			this.glowyMaterials.Add(renderer, array3);
+		}
+	}
+
+    public void ResetState()
+    {
+        WarningOn = false;
+        GlowyOn = false;
+        // Setting applied to true while on is false means the next Update calls
+        // ApplyHighlight(false).
+        applied = true;
+        on = false;
+    }
+
+	public void ApplyHighlight(bool on)
+	{
+		foreach (var keyValuePair in this.renderers)
+		{
+			var materials =
+                keyValuePair.Value.Select(x => on ? x.Second : x.First).ToArray();
+			keyValuePair.Key.materials = materials;
+		}
+	}
+
+	/// <summary>
+	/// The on flag is ignored. Leaving warning mode relies on the normal-path branch in Update
+	/// restoring materials.
+	/// </summary>
+	private void ApplyWarningHighlight(bool on)
+	{
+		foreach (KeyValuePair<Renderer, Material[]> keyValuePair in this.warningMaterials)
+		{
+			keyValuePair.Key.materials=
+                keyValuePair.Value;
+		}
+	}
+
+	public void ApplyGlowyHighlight(bool on)
+	{
+		foreach (KeyValuePair<Renderer, Material[]> keyValuePair in this.glowyMaterials)
+		{
+
+			keyValuePair.Key.materials=
+				keyValuePair.Value;
+		}
+	}
+
+	public void ForceNormal()
+	{
+		this.GlowyOn = false;
+		this.WarningOn = false;
+		this.on = false;
+		this.applied = false;
+		this.ApplyHighlight(false);
+	}
+
+	/// <summary>
+	/// Clearing the flag makes Update re-apply the glowy materials on the next frame if GlowyOn is
+	/// set.
+	/// </summary>
+	public void ForceGlowy()
+	{
+		this.glowyApplied = false;
+	}
+
+	/// <summary>
+	/// Priority is normal highlight, then warning, then glowy, and at most one swap happens per
+	/// frame. Warning wins over glowy when both are on.
+	/// </summary>
+	private void Update()
+	{
+		if (this.on != this.applied && !WarningOn && !GlowyOn)
+		{
+			this.applied = on;
+			this.ApplyHighlight(on);
+		}
+		else if (WarningOn && !warningApplied)
+		{
+			this.applied = WarningOn;
+			this.warningApplied = WarningOn;
+			this.ApplyWarningHighlight(WarningOn);
+		}
+		else if (GlowyOn && !glowyApplied)
+		{
+			this.applied = GlowyOn;
+			this.glowyApplied = GlowyOn;
+			this.ApplyGlowyHighlight(GlowyOn);
+		}
+
+		// Syncing these every frame lets a mode that is switched off and on again re-apply on its
+		// next enable.
+		this.warningApplied = WarningOn;
+		this.glowyApplied = GlowyOn;
+
+		if (WarningOn)
+		{
+			foreach (KeyValuePair<Renderer, Material[]> keyValuePair in this.warningMaterials)
+			{
+
+				foreach (var material in keyValuePair.Value)
+				{
+					// _Level oscillates between 0 and 1 once per second. It is 0.5 at t = 0 and 1
+					// at t = 0.25.
+					material.SetFloat("_Level", Mathf.Sin(Time.time * 3.1415927f * 2f) / 2f + 0.5f);
+				}
+				
+			}
+		}
+
+		if (GlowyOn)
+		{
+			foreach (KeyValuePair<Renderer, Material[]> keyValuePair in this.glowyMaterials)
+			{
+				foreach (var material in keyValuePair.Value)
+				{
+					material.SetFloat("_Level", Mathf.Sin(Time.time * 3.1415927f * 2f) / 2f + 0.5f);
+				}
+			}
+		}
+
+		// Color and width are refreshed every frame, so PushColor and fov changes take effect
+		// while lit.
+		if (on && !WarningOn && !GlowyOn && Camera.main != null)
+		{
+			foreach (var keyValuePair in this.renderers)
+			{
+				foreach (var material in keyValuePair.Value)
+				{
+					if (material.First != material.Second)
+					{
+						if (OutlineOnly)
+						{
+							material.Second.SetFloat("_Outline",
+								OutlineWidth * Camera.main.fov / 15000f);
+							material.Second.SetColor("_OutlineColor", this.highlightColor);
+						}
+						else
+						{
+							material.Second.color = this.highlightColor;
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public void PushColor(Color c)
+	{
+		// Every push must be matched by a pop. A pop on an empty stack keeps the current color.
+		this.colorStack.Push(this.highlightColor);
+		this.highlightColor = c;
+	}
+
+	public void PopColor()
+	{
+		if (this.colorStack.Count > 0)
+		{
+			this.highlightColor = this.colorStack.Pop();
+		}
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The concrete Condition that the state components look up through GetComponent.
+/// </summary>
+public class InspectionCondition : Condition
+{
+}
