@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using UnityEngine;
-using Crucible.Logging;
 namespace Crucible.UI {
 [Serializable]
 public enum HorizontalAlignment {

@@ -1,6 +1,5 @@
 #pragma warning disable 1591
 using UnityEngine;
-using Crucible.Logging;
 using Crucible;
 
 namespace Crucible.UI.EML {

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A hazard in the scene that an incident can be caused by.
+/// </summary>
+public class Hazard : MonoBehaviour
+{
+}
