@@ -88,10 +88,13 @@ namespace UnityEngine
                 foreach (Transform child in go.transform.Cast<Transform>().ToArray())
                     DestroyImmediate(child.gameObject);
                 go.transform.parent = null;
+                foreach (var component in go.components.Skip(1).ToArray()) DestroyImmediate(component);
+                go.activeSelfFlag = false;
                 GameObject.All.Remove(go);
             }
             var c = obj as Component;
-            if (c != null) c.gameObject.components.Remove(c);
+            if (c != null && c.gameObject.components.Remove(c) && c is MonoBehaviour && c.Awoken)
+                Messages.Invoke(c, "OnDestroy");
         }
     }
 
@@ -149,7 +152,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> All = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
-        private bool activeSelfFlag = true;
+        internal bool activeSelfFlag = true;
 
         public GameObject() : this("New Game Object") { }
 
