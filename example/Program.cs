@@ -154,9 +154,10 @@ static class Program
 		return renderer;
 	}
 
-	/// <summary>Presses and releases the left button over the middle of a widget.</summary>
+	/// <summary>Presses and releases the left button over the middle of a widget where the next frame draws it.</summary>
 	static void Click(Widget widget)
 	{
+		FrameLoop.RunFrame();
 		var r = widget.ScreenRect;
 		Input.mousePosition = new Vector3(r.x + r.width / 2, Screen.height - (r.y + r.height / 2), 0);
 		Input.SetMouseButton(0, true);

@@ -67,8 +67,10 @@ public abstract class SceneTest
 		FrameLoop.RunFrame();
 	}
 
+	/// <summary>Clicks the middle of a widget where the next frame draws it.</summary>
 	protected static void Click(Widget w)
 	{
+		FrameLoop.RunFrame();
 		Click(w.ScreenRect.x + w.ScreenRect.width / 2, w.ScreenRect.y + w.ScreenRect.height / 2);
 	}
 }

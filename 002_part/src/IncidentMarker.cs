@@ -80,11 +80,12 @@ public class IncidentMarker : MonoBehaviour
 
 	private void BeginIncidentInvestigation(Incident i, System.Action completion)
 	{
-		// On failure the popup is shown but the flow continues, and the hazard check below still
-		// runs.
+		// On failure the popup is shown and the menu rebuilt; no investigation step is taken.
 		if (!this.game.TryInvestigateIncident(i))
 		{
 			ModalManager.GenericPopup.Show("${Not_Enough_Energy/Popup_Title}", "${Not_Enough_Energy/Popup_Text/Investigate}");
+			this.RefreshMenu();
+			return;
         }
 
         this.RefreshMenu();
