@@ -29,7 +29,6 @@ namespace UnityEngine
         }
 
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void Apply() { }
     }
 
@@ -99,12 +98,6 @@ namespace UnityEngine
         {
             get { return (Material[])materialArray.Clone(); }
             set { materialArray = (Material[])value.Clone(); }
-        }
-
-        public Material material
-        {
-            get { return materialArray.Length > 0 ? materialArray[0] : null; }
-            set { materials = new[] { value }; }
         }
     }
 
