@@ -374,6 +374,9 @@ public class GameTests : SceneTest
 		FrameLoop.RunFrames(2);
 		var menu = site.Menu.GetWidget("InvestigateMenu");
 		Assert.True(site.Menu.enabled && menu.Visible);
+		// The menu grows to hold its entries, stacked 6 pixels apart.
+		Assert.Equal(new Rect(10, 40, 220, 24), site.Menu.GetWidget("IncidentToggle[1]").LocalRect);
+		Assert.Equal(112, menu.LocalRect.height);
 		// The menu sits over the marker, two units above it.
 		var anchor = site.Marker.GetComponent<IncidentMarker>().Camera.WorldToScreenPoint(new Vector3(0, 2, 10));
 		Assert.Equal(new Vector2(anchor.x, 768 - anchor.y), new Vector2(menu.ScreenRect.x, menu.ScreenRect.y));

@@ -74,7 +74,7 @@ public class IncidentMarker : MonoBehaviour
             };
 
 		    var w = ui.GetWidget("InvestigateMenu");
-            w.LocalRect = w.LocalRect.WithHeight(r.yMax + 48f);
+            w.LocalRect = w.LocalRect.WithHeight(toggle.LocalRect.yMax + 48f);
         }
     }
 
