@@ -35,10 +35,14 @@ public class Game : MonoBehaviour
 	/// </summary>
 	public bool TryInvestigateIncident(Incident incident)
 	{
-		if (!incident.CanBeInvestigated || Energy < incident.NextEnergyCost)
+		if (!incident.CanBeInvestigated)
 			return false;
 
-		Energy -= incident.NextEnergyCost;
+		int cost = incident.NextEnergyCost;
+		if (Energy < cost)
+			return false;
+
+		Energy -= cost;
 		incident.AdvanceInvestigationLevel();
 		return true;
 	}
