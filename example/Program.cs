@@ -106,8 +106,8 @@ static class Program
 		marker.SendMessage("OnMouseEnter");
 		FrameLoop.RunFrame();
 		Console.WriteLine("Marker highlighted: " + (markerRenderer.materials[0].color == marker.GetComponent<Highlighter>().HighlightColor));
-		marker.SendMessage("OnMouseUpAsButton");
-		FrameLoop.RunFrames(2);
+		ClickMarker(marker, camera);
+		FrameLoop.RunFrame();
 		Console.WriteLine("Menu open: " + (ui.enabled && ui.GetWidget("InvestigateMenu").Visible));
 		Click(ui.GetWidget("BG"));
 		Console.WriteLine("A click beside the menu closes it: " + !ui.enabled);
@@ -115,8 +115,8 @@ static class Program
 		for (int pick = 1; pick <= 3; pick++)
 		{
 			Console.WriteLine("== The player opens the menu and picks the forklift's incident (" + pick + ")");
-			marker.SendMessage("OnMouseUpAsButton");
-			FrameLoop.RunFrames(2);
+			ClickMarker(marker, camera);
+			FrameLoop.RunFrame();
 			Click(ui.GetWidget("IncidentToggle[0]"));
 			PrintDialogs();
 			Console.WriteLine("Energy left: " + game.Energy + " hours");
@@ -163,6 +163,18 @@ static class Program
 		Input.SetMouseButton(0, true);
 		FrameLoop.RunFrame();
 		Input.SetMouseButton(0, false);
+		FrameLoop.RunFrame();
+	}
+
+	/// <summary>Clicks the marker as the engine does: a frame pressed over it, then the release, whose
+	/// frame sends OnMouseUpAsButton to the collider under the mouse before Update.</summary>
+	static void ClickMarker(GameObject marker, Camera camera)
+	{
+		Input.mousePosition = camera.WorldToScreenPoint(marker.transform.position);
+		Input.SetMouseButton(0, true);
+		FrameLoop.RunFrame();
+		Input.SetMouseButton(0, false);
+		marker.SendMessage("OnMouseUpAsButton");
 		FrameLoop.RunFrame();
 	}
 

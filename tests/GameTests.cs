@@ -342,10 +342,28 @@ public class GameTests : SceneTest
 		return ui.enabled ? Localizer.Translate(ui.GetWidget(label).Text) : null;
 	}
 
+	/// <summary>Plays the engine's click on the marker: a frame pressed over it, then the release, whose
+	/// frame sends OnMouseUpAsButton before Update.</summary>
+	static void PressAndRelease(Site site, params float[] moves)
+	{
+		var p = site.Marker.GetComponent<IncidentMarker>().Camera.WorldToScreenPoint(site.Marker.transform.position);
+		MoveMouse(p.x, 768 - p.y);
+		Input.SetMouseButton(0, true);
+		FrameLoop.RunFrame();
+		foreach (var dx in moves)
+		{
+			MoveMouse(p.x + dx, 768 - p.y);
+			FrameLoop.RunFrame();
+		}
+		Input.SetMouseButton(0, false);
+		site.Marker.SendMessage("OnMouseUpAsButton");
+		FrameLoop.RunFrame();
+	}
+
 	static void OpenMenuAndPick(Site site, int entry)
 	{
-		site.Marker.SendMessage("OnMouseUpAsButton");
-		FrameLoop.RunFrames(2);
+		PressAndRelease(site);
+		FrameLoop.RunFrame();
 		Click(site.Menu.GetWidget("IncidentToggle[" + entry + "]"));
 	}
 
@@ -370,8 +388,8 @@ public class GameTests : SceneTest
 		FrameLoop.RunFrame();
 		Assert.Same(unlit, site.Model.materials[0]);
 
-		site.Marker.SendMessage("OnMouseUpAsButton");
-		FrameLoop.RunFrames(2);
+		PressAndRelease(site);
+		FrameLoop.RunFrame();
 		var menu = site.Menu.GetWidget("InvestigateMenu");
 		Assert.True(site.Menu.enabled && menu.Visible);
 		// The menu grows to hold its entries, stacked 6 pixels apart.
@@ -417,23 +435,15 @@ public class GameTests : SceneTest
 		Click(((GenericPopup)Object.FindObjectOfType(typeof(GenericPopup))).GetComponent<UserInterface>().GetWidget("OK"));
 
 		// A click beside the menu closes it.
-		site.Marker.SendMessage("OnMouseUpAsButton");
-		FrameLoop.RunFrame();
+		PressAndRelease(site);
+		Assert.True(site.Menu.enabled);
 		Click(1000, 700);
 		Assert.False(site.Menu.enabled);
 
-		// While the camera is dragged, a click on the marker is not taken.
-		MoveMouse(500, 400);
-		Input.SetMouseButton(0, true);
-		FrameLoop.RunFrame();
-		MoveMouse(520, 400);
-		FrameLoop.RunFrame();
-		Assert.True(CameraControl.Active);
-		site.Marker.SendMessage("OnMouseUpAsButton");
-		Input.SetMouseButton(0, false);
-		FrameLoop.RunFrame();
+		// A drag that starts and ends on the marker moves the camera and opens nothing.
+		PressAndRelease(site, 4);
 		Assert.False(site.Menu.enabled);
 		Assert.False(CameraControl.Active);
-		Assert.Equal(new Vector3(20, 0, 0), ((CameraControl)Object.FindObjectOfType(typeof(CameraControl))).transform.position);
+		Assert.Equal(new Vector3(4, 0, 0), ((CameraControl)Object.FindObjectOfType(typeof(CameraControl))).transform.position);
 	}
 }
