@@ -69,8 +69,13 @@ public class HelperTests : SceneTest
 		var clone = skin.Clone();
 		Assert.Same(skin.label, clone.label);
 		Assert.Same(skin.customStyles.Last(), clone.FindStyle("caption"));
-		// No scaled fonts ship, so scaling keeps each style as it is.
-		Assert.Same(skin.label, skin.Scale(2).label);
+		// Scaling by 2 takes Arial24 from Resources/Fonts for Arial12; with no Arial26, Arial13 stays.
+		skin.label.font = new Font { name = "Arial12" };
+		skin.box.font = new Font { name = "Arial13" };
+		var scaled = skin.Scale(2);
+		Assert.Equal("Arial24", scaled.label.font.name);
+		Assert.Equal("Arial12", skin.label.font.name);
+		Assert.Same(skin.box, scaled.box);
 	}
 
 	[Fact]

@@ -133,5 +133,14 @@ public class LayoutTests : SceneTest
 		Assert.False(UserInterface.ContainsPoint(new Vector2(50, 768 - 25)));
 		Click(50, 25);
 		Assert.Equal(2, recorder.Messages.Count);
+
+		// Where two interfaces overlap, the higher layer takes the click, though made later.
+		ui.enabled = true;
+		var top = Host("<Widget type='Button' name='Start' rect='50 20 100 30'/>", typeof(Recorder));
+		top.Layer = 5;
+		FrameLoop.RunFrame();
+		Click(60, 25);
+		Assert.Equal(2, recorder.Messages.Count);
+		Assert.Equal(new[] { "Start_Clicked" }, top.GetComponent<Recorder>().Messages);
 	}
 }

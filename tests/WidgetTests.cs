@@ -119,19 +119,24 @@ public class WidgetTests : SceneTest
 	[Fact]
 	public void DropdownPicksFromItsList()
 	{
-		var ui = Host("<Widget type='Dropdown' name='Fruit' rect='100 100 200 20'/>");
+		var ui = Host("<Widget type='Dropdown' name='Fruit' rect='100 100 200 24'/>");
 		var dropdown = ui.GetWidget<Dropdown>("Fruit");
-		dropdown.Options = new Dictionary<string, string> { { "a", "Apple" }, { "b", "Banana" } };
+		dropdown.Options = "abcdefghijkl".ToDictionary(c => c.ToString(), c => "Option " + c);
 		string picked = null;
 		dropdown.Changed += v => picked = v;
 
-		Click(150, 110);
+		Click(150, 112);
 		var list = dropdown.Children.OfType<ScrollView>().Single();
-		Assert.Equal(2, list.Children.Count());
+		Assert.Equal(12, list.Children.Count());
 
-		Click(150, 130);
-		Assert.Equal("b", picked);
-		Assert.Equal("b", dropdown.Value);
+		// The list shows 200 of its 288 pixels; the wheel scrolls it at most to its end, bringing
+		// the last option under the mouse.
+		MoveMouse(150, 288);
+		Input.mouseScrollDelta = new Vector2(0, -10);
+		FrameLoop.RunFrame();
+		Click(150, 288);
+		Assert.Equal("l", picked);
+		Assert.Equal("l", dropdown.Value);
 		Assert.Empty(dropdown.Children);
 	}
 
@@ -152,11 +157,13 @@ public class WidgetTests : SceneTest
 	public void PicturesKeepTheirAspectAndViewportsRender()
 	{
 		var image = ScriptableObject.CreateInstance<Image>();
-		image.Texture = new Texture2D(256, 128);
-		Assert.Equal(new Vector2(256, 128), image.TextureSize);
-		Assert.Equal(50, image.GetPreferredHeight(100));
-		image.TextureCoords = new Rect(0, 0, 0.5f, 1);
-		Assert.Equal(100, image.GetPreferredHeight(100));
+		image.Texture = new Texture2D(300, 150);
+		Assert.Equal(120, image.GetPreferredHeight(240));
+		// The right half is 150x150; the top half at 240 wide is 60 high.
+		image.TextureCoords = new Rect(0.5f, 0, 0.5f, 1);
+		Assert.Equal(new Vector2(150, 150), image.TextureSize);
+		image.TextureCoords = new Rect(0, 0, 1, 0.5f);
+		Assert.Equal(60, image.GetPreferredHeight(240));
 
 		var ui = Host("<Widget type='Window' name='W' rect='0 0 400 300'>" +
 			"<Widget type='Viewport' name='V' rect='10 10 200 100'/>" +

@@ -9,8 +9,8 @@ namespace UnityEngine
 {
     /// <summary>
     /// Not an engine API: the host's handle on the engine's loop. Each frame runs Start once before
-    /// the first Update, Update, OnPostRender on camera objects and OnGUI; then time advances and the
-    /// one-frame input clears.
+    /// the first Update, Update, OnPostRender on camera objects and OnGUI, lowest GUI.depth first as
+    /// each script set it last; then time advances and the one-frame input clears.
     /// </summary>
     public static class FrameLoop
     {
@@ -27,7 +27,13 @@ namespace UnityEngine
                 foreach (var b in cam.gameObject.components.OfType<MonoBehaviour>().Where(x => x.enabled).ToArray())
                     Messages.Invoke(b, "OnPostRender");
             GUI.BeginFrame();
-            foreach (var b in Live()) Messages.Invoke(b, "OnGUI");
+            foreach (var b in Live().OrderBy(x => x.guiDepth).ToArray())
+            {
+                if (!IsLive(b)) continue;
+                GUI.depth = b.guiDepth;
+                Messages.Invoke(b, "OnGUI");
+                b.guiDepth = GUI.depth;
+            }
             Time.time += Time.deltaTime;
             Input.EndFrame();
         }
@@ -46,11 +52,13 @@ namespace UnityEngine
         private static IEnumerable<MonoBehaviour> Live()
         {
             foreach (var go in GameObject.All.ToArray())
-            {
-                if (!go.activeInHierarchy) continue;
                 foreach (var b in go.components.OfType<MonoBehaviour>().ToArray())
-                    if (b.enabled && b.Awoken && b.gameObject == go && go.components.Contains(b)) yield return b;
-            }
+                    if (IsLive(b)) yield return b;
+        }
+
+        private static bool IsLive(MonoBehaviour b)
+        {
+            return b.enabled && b.Awoken && b.gameObject.activeInHierarchy && b.gameObject.components.Contains(b);
         }
     }
 
@@ -72,6 +80,9 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
         public static int touchCount { get { return touches.Length; } }
+        /// <summary>The wheel's movement this frame, positive when turned up (towards the top of a
+        /// scrolled view); the host sets it.</summary>
+        public static Vector2 mouseScrollDelta { get; set; }
         /// <summary>The text typed this frame; the host sets it.</summary>
         public static string inputString { get; set; } = "";
 
@@ -92,6 +103,7 @@ namespace UnityEngine
             Array.Clear(down, 0, 3);
             Array.Clear(up, 0, 3);
             inputString = "";
+            mouseScrollDelta = Vector2.zero;
         }
     }
 
@@ -141,21 +153,25 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>Reads Resources/&lt;path&gt;.* under the application's folder as a text asset.</summary>
+        /// <summary>The asset at Resources/&lt;path&gt;.* under the application's folder: a font, named after
+        /// the file, for a font file (.ttf, .otf) and a text asset for any other file.</summary>
         public static Object Load(string path)
         {
-            return Load(path, typeof(TextAsset));
-        }
-
-        public static Object Load(string path, Type systemTypeInstance)
-        {
-            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
             var full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             var dir = Path.GetDirectoryName(full);
             if (!Directory.Exists(dir)) return null;
             var file = Directory.GetFiles(dir, Path.GetFileName(full) + ".*").FirstOrDefault();
             if (file == null) return null;
+            var extension = Path.GetExtension(file).ToLowerInvariant();
+            if (extension == ".ttf" || extension == ".otf") return new Font { name = Path.GetFileNameWithoutExtension(file) };
             return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
+        }
+
+        /// <summary>The asset at that path when it is of that type; null otherwise.</summary>
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            var asset = Load(path);
+            return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
         }
     }
 

@@ -279,6 +279,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool started;
+        internal int guiDepth;
     }
 
     public class Transform : Component, IEnumerable

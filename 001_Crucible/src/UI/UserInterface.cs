@@ -99,7 +99,7 @@ namespace Crucible.UI
         }
 
         /// <summary>
-        /// The render layer of this user interface.  Smaller numbers appear on "top" of higher ones
+        /// The render layer of this user interface.  Higher numbers appear on "top" of lower ones
         /// </summary>
         public int Layer
         {

@@ -16,8 +16,8 @@ namespace Crucible.UI.Widgets
             get {
                 if (texture != null)
                 {
-                    return new Vector2(Mathf.Abs(texture.width * (textureCoords.width - textureCoords.xMin)),
-                                       Mathf.Abs(texture.height * (textureCoords.height - textureCoords.yMin)));
+                    return new Vector2(Mathf.Abs(texture.width * textureCoords.width),
+                                       Mathf.Abs(texture.height * textureCoords.height));
                 }
                 return Vector2.zero;
             }
@@ -59,10 +59,10 @@ namespace Crucible.UI.Widgets
         /// </summary>
         public float GetPreferredHeight(float width)
         {
-            float ratio = texture.width * (textureCoords.width - textureCoords.xMin) / texture.height;
+            float ratio = texture.width * textureCoords.width / texture.height;
 
-            if (textureCoords.height != textureCoords.yMin)
-                return width / ratio / (textureCoords.height - textureCoords.yMin);
+            if (textureCoords.height != 0)
+                return width / ratio * textureCoords.height;
            
             return 0;
         }
