@@ -27,7 +27,7 @@ namespace UnityEngine
                 foreach (var b in cam.gameObject.components.OfType<MonoBehaviour>().Where(x => x.enabled).ToArray())
                     Messages.Invoke(b, "OnPostRender");
             GUI.BeginFrame();
-            foreach (var b in Live().OrderBy(x => x.guiDepth).ToArray())
+            foreach (var b in Live().OrderBy(x => x.guiDepth))
             {
                 if (!IsLive(b)) continue;
                 GUI.depth = b.guiDepth;
