@@ -174,6 +174,10 @@ public class GameTests : SceneTest
 		Assert.Equal(new Color(1f, 0.211f, 0.211f), warning.color);
 		Assert.Equal(Color.blue, warning.GetColor("_OtherColor"));
 		Assert.Equal(Mathf.Sin((Time.time - Time.deltaTime) * 3.1415927f * 2f) / 2f + 0.5f, warning.GetFloat("_Level"), 4);
+		// With the warning off, the highlight is back.
+		highlighter.WarningOn = false;
+		FrameLoop.RunFrame();
+		Assert.Same(lit, diffuse.materials[0]);
 
 		highlighter.ForceNormal();
 		Assert.Same(original, diffuse.materials[0]);
@@ -183,6 +187,14 @@ public class GameTests : SceneTest
 		highlighter.ResetState();
 		FrameLoop.RunFrame();
 		Assert.Same(original, diffuse.materials[0]);
+
+		// Warning and glowy on together show the warning; with the warning off, glowy shows.
+		highlighter.WarningOn = highlighter.GlowyOn = true;
+		FrameLoop.RunFrame();
+		Assert.Same(warning, diffuse.materials[0]);
+		highlighter.WarningOn = false;
+		FrameLoop.RunFrame();
+		Assert.Equal(new Color(0.3f, 1f, 0.4f), diffuse.materials[0].color);
 	}
 
 	[Fact]

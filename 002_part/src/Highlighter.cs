@@ -235,11 +235,12 @@ public class Highlighter : MonoBehaviour
 
 	/// <summary>
 	/// Priority is normal highlight, then warning, then glowy, and at most one swap happens per
-	/// frame. Warning wins over glowy when both are on.
+	/// frame. Warning wins over glowy when both are on. The applied flags still hold last frame's
+	/// modes here, so a mode switched off is replaced by the normal or glowy materials.
 	/// </summary>
 	private void Update()
 	{
-		if (this.on != this.applied && !WarningOn && !GlowyOn)
+		if ((this.on != this.applied || this.warningApplied || this.glowyApplied) && !WarningOn && !GlowyOn)
 		{
 			this.applied = on;
 			this.ApplyHighlight(on);
@@ -250,7 +251,7 @@ public class Highlighter : MonoBehaviour
 			this.warningApplied = WarningOn;
 			this.ApplyWarningHighlight(WarningOn);
 		}
-		else if (GlowyOn && !glowyApplied)
+		else if (GlowyOn && (!glowyApplied || warningApplied && !WarningOn))
 		{
 			this.applied = GlowyOn;
 			this.glowyApplied = GlowyOn;

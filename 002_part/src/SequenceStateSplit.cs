@@ -18,9 +18,9 @@ public class SequenceStateSplit : MonoBehaviour {
 	void Awake()
 	{
 		if (OnSequences.Count > 0)
-			OnIndex = new System.Random().Next(0, OnSequences.Count);
+			OnIndex = UnityEngine.Random.Range(0, OnSequences.Count);
 		if (OffSequences.Count > 0)
-			OffIndex = new System.Random().Next(0, OffSequences.Count);
+			OffIndex = UnityEngine.Random.Range(0, OffSequences.Count);
 	}
 
     void InitializeCondition()

@@ -17,7 +17,7 @@ public class SplitCondition : Condition
 		// skipped.
 		if (conditions.Count != 0)
 		{
-			conditionElement = new System.Random().Next(0, conditions.Count);
+			conditionElement = UnityEngine.Random.Range(0, conditions.Count);
 			this.gameObject.name = conditions[conditionElement].name;
 
 			// Copy in the images for this incident.
