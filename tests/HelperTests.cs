@@ -37,6 +37,25 @@ public class HelperTests : SceneTest
 		Assert.Null(ValueConverter.FromString("x", typeof(DateTime)));
 
 		Assert.Equal(rect, ValueParser.FromString(ValueParser.ToString(rect), typeof(Rect)));
+
+		// Layout text keeps its decimal point on a device whose culture writes a decimal comma.
+		var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = comma;
+		try
+		{
+			var fine = new Rect(1.5f, 2, 3, 4.25f);
+			Assert.Equal(fine, ValueConverter.ToRect("1.5 2 3 4.25"));
+			Assert.Equal(fine, ValueParser.ToRect("1.5 2 3 4.25"));
+			Assert.Equal(fine, ValueConverter.ToRect(ValueConverter.ToString(fine)));
+			Assert.Equal(new Vector2(0.5f, 2), ValueParser.FromString(ValueParser.ToString(new Vector2(0.5f, 2)), typeof(Vector2)));
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
 		Assert.Equal(new Color(0, 0, 1, 1), ValueParser.ToColor("#0000ff"));
 		Assert.Equal(TextAnchor.MiddleRight, ValueParser.ToTextAnchor("MiddleRight"));
 	}
@@ -93,6 +112,9 @@ public class HelperTests : SceneTest
 		Assert.Equal(new[] { 1, 2, 3 }, IEnumerableExtensions.Flatten(new[] { new[] { 1 }, new int[0], new[] { 2, 3 } }));
 		var items = Enumerable.Range(0, 20).ToList();
 		Assert.Equal(items, IEnumerableExtensions.Shuffle(items).OrderBy(x => x));
+		// Either order of two elements comes back.
+		var orders = Enumerable.Range(0, 64).Select(_ => string.Concat(IEnumerableExtensions.Shuffle(new[] { 1, 2 }))).Distinct();
+		Assert.Equal(new[] { "12", "21" }, orders.OrderBy(o => o));
 		Assert.Contains(IEnumerableExtensions.Random(items), items);
 		var seen = new List<int>();
 		items.Take(3).Each(seen.Add);
@@ -167,13 +189,15 @@ public class HelperTests : SceneTest
 		Assert.Equal(new Vector3(11, 0, 0), snapshot.LocalPosition);
 		Assert.True(Quaternion.Euler(0, 90, 0) == snapshot.LocalRotation);
 
+		// Other is at (12, 0, 0) turned 180 degrees, one unit ahead of the child in its frame.
 		var other = new GameObject("Other").transform;
-		other.localPosition = new Vector3(12, 0, 0);
-		other.localRotation = Quaternion.Euler(0, 180, 0);
+		other.parent = parent;
+		other.localPosition = new Vector3(0, 0, 2);
+		other.localRotation = Quaternion.Euler(0, 90, 0);
 		snapshot.SaveRelativeFrom(other);
-		Assert.Equal(new Vector3(1, 0, 0), snapshot.LocalPosition);
+		Assert.Equal(new Vector3(0, 0, 1), snapshot.LocalPosition);
 		Assert.True(Quaternion.Euler(0, 90, 0) == snapshot.LocalRotation);
 		snapshot.ApplyTo(other);
-		Assert.Equal(new Vector3(1, 0, 0), other.localPosition);
+		Assert.Equal(new Vector3(0, 0, 1), other.localPosition);
 	}
 }

@@ -30,6 +30,15 @@ public class LayoutTests : SceneTest
 		Assert.Equal(new Rect(60, 20, 100, 20), layout.GetWidget("Title").ScreenRect);
 		Assert.Equal(new Rect(10, 20, 200, 100), layout.GetWidget("Fill").ScreenRect);
 		Assert.Equal(new Rect(150, 90, 50, 20), layout.GetWidget("Ok").ScreenRect);
+
+		// Start reaches every depth: it restores a lost parent link three levels down.
+		var inner = Widget.Instantiate("Window");
+		var innermost = Widget.Instantiate("Window");
+		layout.GetWidget("Title").AddChild(inner);
+		inner.AddChild(innermost);
+		innermost.PseudoParent(null);
+		layout.Start();
+		Assert.Same(inner, innermost.Parent);
 	}
 
 	[Fact]
@@ -46,6 +55,15 @@ public class LayoutTests : SceneTest
 		Assert.Null(layout.GetWidget("Row", false));
 		Assert.NotNull(layout.GetWidget("Line"));
 		Assert.Throws<Exception>(() => Widget.Instantiate("NoSuchWidget"));
+
+		// Start does not register the loaded widgets again: a detached widget leaves the layout.
+		var added = 0;
+		layout.NamedWidgetAdded += w => added++;
+		layout.Start();
+		Assert.Equal(0, added);
+		var panel = layout.DetachRootWidget(layout.GetWidget("Panel"));
+		panel.Name = "Gone";
+		Assert.Null(layout.GetWidget("Gone", false));
 	}
 
 	[Fact]
@@ -142,5 +160,14 @@ public class LayoutTests : SceneTest
 		Click(60, 25);
 		Assert.Equal(2, recorder.Messages.Count);
 		Assert.Equal(new[] { "Start_Clicked" }, top.GetComponent<Recorder>().Messages);
+
+		// A layout loaded later is wired, and the one it replaces no longer is.
+		var old = ui.GetWidget<Button>("Start");
+		ui.LoadLayout(LoadLayout("<Widget type='Button' name='Start' rect='300 300 100 30'/>"));
+		old.Click();
+		Assert.Equal(2, recorder.Messages.Count);
+		Click(350, 315);
+		Assert.Equal("Start_Clicked", recorder.Messages.Last());
+		Assert.Equal(3, recorder.Messages.Count);
 	}
 }

@@ -57,6 +57,8 @@ public class WidgetTests : SceneTest
 		label.Text = "aaa bbb ccc";
 		Assert.Equal(0, label.ComputeHeight(1000));
 		Assert.Equal(24, label.ComputeHeight(30));
+		label.Text = "";
+		Assert.Equal(0, label.ComputeHeight(30));
 	}
 
 	[Fact]
@@ -138,6 +140,13 @@ public class WidgetTests : SceneTest
 		Assert.Equal("l", picked);
 		Assert.Equal("l", dropdown.Value);
 		Assert.Empty(dropdown.Children);
+
+		// A list that drops up ends where it starts from, though its height is capped.
+		dropdown.DropUp = true;
+		Click(150, 112);
+		FrameLoop.RunFrame();
+		list = dropdown.Children.OfType<ScrollView>().Single();
+		Assert.Equal(new Rect(100, -76, 200, 200), list.ScreenRect);
 	}
 
 	[Fact]
@@ -184,6 +193,13 @@ public class WidgetTests : SceneTest
 		viewport.Repaint();
 		FrameLoop.RunFrame();
 		Assert.Equal(2, sizes.Count);
+
+		// A viewport with no area keeps the one texture it made.
+		viewport.LocalRect = new Rect(10, 10, 0, 0);
+		FrameLoop.RunFrame();
+		var texture = viewport.Texture;
+		FrameLoop.RunFrame();
+		Assert.Same(texture, viewport.Texture);
 	}
 
 	[Fact]

@@ -24,7 +24,8 @@ namespace Crucible
                     curDir = curDir.Substring(2);
                 
                 var pathArray = path.Split('/').Skip(1);
-                var curDirArray = curDir.Split('/').Skip(1);
+                // The root itself has no segments.
+                var curDirArray = curDir.TrimEnd('/').Split('/').Skip(1);
                 
                 // Counts leading segments that match, stopping at the first mismatch. Zip stops at
                 // the shorter sequence, so a path shorter than the working directory gives a count

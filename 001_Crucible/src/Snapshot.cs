@@ -66,10 +66,9 @@ namespace Crucible {
 		/// <param name="t">The transform whose state is saved.</param>
 		public void SaveRelativeFrom(Transform t)
 		{
-			// Position is an unrotated difference from this object's world position, while
-			// rotation is expressed in this object's frame; the two are not inverted the same way.
-			LocalPosition = t.localPosition - transform.position;
-			LocalRotation = Quaternion.Inverse(transform.rotation) * t.localRotation;
+			// The other object's world position and rotation, both expressed in this object's frame.
+			LocalPosition = Quaternion.Inverse(transform.rotation) * (t.position - transform.position);
+			LocalRotation = Quaternion.Inverse(transform.rotation) * t.rotation;
 			LocalScale = t.localScale;
 		}
 

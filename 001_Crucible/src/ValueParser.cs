@@ -48,9 +48,8 @@ namespace Crucible
             else if (o is string)
             {
                 float f = 0;
-                // Uses the current culture, so a decimal comma or point depends on the device
-                // settings.
-                float.TryParse(o as string, out f);
+                // Layout text always has a decimal point, whatever the device's culture.
+                float.TryParse(o as string, NumberStyles.Float, CultureInfo.InvariantCulture, out f);
                 return f;
             }
             else
@@ -280,7 +279,7 @@ namespace Crucible
 
         public static string ToString(Rect r)
         {
-            string s = "" + r.x + " " + r.y + " " + r.width + " " + r.height;
+            string s = string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", r.x, r.y, r.width, r.height);
             return s;
         }
 
@@ -292,7 +291,7 @@ namespace Crucible
 
         public static string ToString(Vector2 v)
         {
-            string s = "" + v.x + " " + v.y;
+            string s = string.Format(CultureInfo.InvariantCulture, "{0} {1}", v.x, v.y);
             return s;
         }
 

@@ -78,6 +78,9 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The engine waits for the frame's end; here it happens at once.</summary>
+        public static void Destroy(Object obj) { DestroyImmediate(obj); }
+
         public static void DestroyImmediate(Object obj)
         {
             var go = obj as GameObject;

@@ -64,7 +64,7 @@ namespace Crucible.Extensions
   public static void RemoveStyle(this GUISkin skin, string name)
   {
     // Removes every custom style with the given name.
-    skin.customStyles = skin.customStyles.Where(x => !x.name.Equals(name)).ToArray();
+    skin.customStyles = skin.customStyles.Where(x => x == null || !x.name.Equals(name)).ToArray();
   }
 
   public static GUIStyle CloneStyle(this GUISkin skin, string sourceName, string cloneName)
@@ -133,7 +133,8 @@ namespace Crucible.Extensions
      var skinClone = ScriptableObject.CreateInstance<GUISkin>();
 
      foreach(var s in skin.GetStyles())
-        skinClone.SetStyle(s.name, s);
+        if (s != null)
+           skinClone.SetStyle(s.name, s);
 
      return skinClone;
   }

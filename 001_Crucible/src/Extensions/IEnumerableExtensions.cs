@@ -57,11 +57,13 @@ namespace Crucible.Extensions
 		{
 			// The second enumerator is advanced once per element of the first sequence. The result
 			// stops at the shorter of the two, so trailing items of the longer one are dropped.
-			var e = second.GetEnumerator();
-			foreach (var p in first)
+			using (var e = second.GetEnumerator())
 			{
-				if (e.MoveNext()) yield return new Pair<T0,T1>(p, e.Current);
-				else break;
+				foreach (var p in first)
+				{
+					if (e.MoveNext()) yield return new Pair<T0,T1>(p, e.Current);
+					else break;
+				}
 			}
 		}
 
@@ -78,8 +80,9 @@ namespace Crucible.Extensions
 
 			for (int i = r.Length - 1; i > 0; i--)
 			{
-				// The integer overload of UnityEngine.Random.Range excludes its upper bound.
-				int j = UnityEngine.Random.Range(0, i);
+				// The integer overload of UnityEngine.Random.Range excludes its upper bound, so i + 1
+				// lets an element stay where it is.
+				int j = UnityEngine.Random.Range(0, i + 1);
 				var tmp = r[i];
 				r[i] = r[j];
 				r[j] = tmp;
@@ -87,7 +90,7 @@ namespace Crucible.Extensions
 
 			for (int i = r.Length - 1; i > 0; i--)
 			{
-				int j = UnityEngine.Random.Range(0, i);
+				int j = UnityEngine.Random.Range(0, i + 1);
 				var tmp = r[i];
 				r[i] = r[j];
 				r[j] = tmp;

@@ -31,8 +31,8 @@ namespace Crucible.Integration {
 		}
 
 		public static void RunScriptFromFile(string filename) {
-			// The file is opened but never closed here.
-			RunScriptFromStream(new FileStream(filename, FileMode.Open));
+			using (var s = new FileStream(filename, FileMode.Open))
+				RunScriptFromStream(s);
 		}
 
 		public static void RunScriptFromResource(string resourceName) {

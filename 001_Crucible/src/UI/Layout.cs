@@ -130,7 +130,8 @@ namespace Crucible.UI
 			// This overload does not call Start, unlike the overload that takes only a name. A
 			// resource name that is not found gives a null stream, and the StreamReader
 			// constructor then throws.
-			l.InitFromReader(new StreamReader( assembly.GetManifestResourceStream(name) ) );
+			using (var r = new StreamReader( assembly.GetManifestResourceStream(name) ))
+				l.InitFromReader(r);
 			return l;
 		}
 
@@ -142,7 +143,8 @@ namespace Crucible.UI
 		public static Layout CreateFromEmbeddedResource(string name)
 		{
 			Layout l = ScriptableObject.CreateInstance<Layout>();
-			l.InitFromReader(new StreamReader( Assembly.GetExecutingAssembly().GetManifestResourceStream(name) ) );
+			using (var r = new StreamReader( Assembly.GetExecutingAssembly().GetManifestResourceStream(name) ))
+				l.InitFromReader(r);
 			l.Start();
 			return l;
 		}
@@ -390,8 +392,10 @@ namespace Crucible.UI
 		/// </summary>
 		public void RemoveAllWidgets()
 		{
-			// Handlers on the old widgets are not unsubscribed here, and the NamedWidgetRemoved
-			// event is not raised.
+			// The old widgets are unregistered first, which raises NamedWidgetRemoved for the named
+			// ones and takes this layout's handlers off them.
+			foreach (var w in this.RootWidgets)
+				this.UnregisterWidgets(w);
 			this.namedWidgets = new Dictionary<string, WeakReference>();
 			this.RootWidgets = new List<Widget>();
 		}
@@ -481,14 +485,20 @@ namespace Crucible.UI
 		{
 			// Widgets with an empty name are not registered, but their children still are. A
 			// second widget with the same name replaces the earlier entry.
-			if (root.Name.Length > 0)
+			// A widget that is already registered, as the roots are when Start follows LoadLayout,
+			// is not reported again.
+			WeakReference known;
+			if (root.Name.Length > 0 && !(this.namedWidgets.TryGetValue(root.Name, out known) && known.Target == root))
 			{
 				this.namedWidgets[root.Name] = new WeakReference(root);
 				var a = NamedWidgetAdded;
 				if (a != null) a(root);
 			}
 
-			// Subscribing lets renames and subtree changes keep the name table current.
+			// Subscribing lets renames and subtree changes keep the name table current; the
+			// handlers are taken off first, so they are never subscribed twice.
+			root.NameChanged -= this.WidgetNameChangeHandler;
+			root.HierarchyChanged -= this.WidgetHierarchyChangeHandler;
 			root.NameChanged += this.WidgetNameChangeHandler;
 			root.HierarchyChanged += this.WidgetHierarchyChangeHandler;
 			foreach (var w in root.Children)

@@ -114,9 +114,16 @@ namespace Crucible.UI
         /// </summary>
         public void LoadLayout(Layout l)
         {
+            // Handlers recorded for an earlier layout are taken off its widgets before the map is
+            // recreated.
+            if (layout != null && handlerMap != null)
+            {
+                layout.NamedWidgetAdded -= RegisterNewWidget;
+                layout.NamedWidgetRemoved -= UnregisterWidget;
+                foreach (var pair in handlerMap)
+                    RemoveWidgetEventHandlers(pair.Key, pair.Value);
+            }
             layout = UnityEngine.Object.Instantiate(l) as Layout;
-            // Recreated on every load, so handlers recorded for an earlier layout are dropped here
-            // without being removed from their widgets.
             handlerMap = new Dictionary<Widget, List<HandlerInfo>>();
 
             if (layout != null)
@@ -125,13 +132,13 @@ namespace Crucible.UI
                 // would appear twice.
                 layout.RemoveAllWidgets();
 
-                foreach (var w in l.RootWidgets)
-                    layout.AddRootWidget(w.CloneRecursively());
-
-                // Subscribed after the roots are added, so handlers exist only for named widgets
-                // the layout reports added from here on.
+                // Subscribed before the roots are added, so the named widgets they bring are
+                // wired too.
                 layout.NamedWidgetAdded += RegisterNewWidget;
                 layout.NamedWidgetRemoved += UnregisterWidget;
+
+                foreach (var w in l.RootWidgets)
+                    layout.AddRootWidget(w.CloneRecursively());
 
                 foreach (var w in layout.RootWidgets)
                     w.ForceRecursiveUpdate();
@@ -264,10 +271,8 @@ namespace Crucible.UI
         private void OnDestroy()
         {
             if (layout != null)
-            {
                 layout.OnDestroy();
-                interfaces.Remove(this);
-            }
+            interfaces.Remove(this);
         }
 
         /// <summary>

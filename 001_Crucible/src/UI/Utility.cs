@@ -43,9 +43,9 @@ public class ValueConverter {
             return (float)o;
         } else if (o is string) {
             float result;
-            // The parse uses the current culture, so the decimal separator it accepts depends on
-            // the machine; text that fails gives 0.
-            float.TryParse((o as string), out result);
+            // Layout text always has a decimal point, whatever the machine's culture; text that
+            // fails gives 0.
+            float.TryParse((o as string), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
             return result;
         }
         return 0.0f;
@@ -230,9 +230,8 @@ public class ValueConverter {
         return TextClipping.Overflow;
     }
     public static string ToString(Rect r) {
-        // The floats are joined with the current culture's formatting, so reading the text back
-        // works only under a culture that parses the same way.
-        string value = r.x+" "+r.y+" "+r.width+" "+r.height;
+        // The floats are written with a decimal point, as ToRect reads them.
+        string value = string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", r.x, r.y, r.width, r.height);
         return value;
     }
     public static string ToString(RectOffset r) {
@@ -243,7 +242,7 @@ public class ValueConverter {
         return value;
     }
     public static string ToString(Vector2 v) {
-        string value = v.x+" "+v.y;
+        string value = string.Format(CultureInfo.InvariantCulture, "{0} {1}", v.x, v.y);
         return value;
     }
     public static string ToString(Color c) {

@@ -304,8 +304,8 @@ namespace Crucible.UI {
 		public void RecursiveStart() {
 			Start();
 			foreach(Widget child in Children) {
-				// Only direct children are started, not deeper descendants.
-				child.Start();
+				// Each child starts its own subtree, so every descendant is started.
+				child.RecursiveStart();
 			}
 		}
 		// Prepare screen rect and the like

@@ -135,7 +135,7 @@ namespace Crucible.UI.Widgets
         /// Builds a scroll list with one button per option, each one row high, placed above the
         /// control when dropUp. The list is widened by one row height, leaving room for a
         /// scrollbar, and its height is capped at maxListHeight (scaled by UI scale when
-        /// ScaleToDPI).
+        /// ScaleToDPI); a list that drops up is raised by its capped height.
         /// </summary>
         void AttachListWidget(float width)
         {
@@ -169,8 +169,8 @@ namespace Crucible.UI.Widgets
             var temp = listWidget.LocalRect;
             temp.width = width;
             listWidget.ViewRect  = new Rect(temp.x, temp.y, width, options.Count * sizeHack);
-            listWidget.LocalRect = new Rect(temp.x, temp.y, temp.width + sizeHack,
-                                       Mathf.Min(temp.height, maxListHeight * (ScaleToDPI ? UserInterface.GetUIScale() : 1)));
+            var height = Mathf.Min(temp.height, maxListHeight * (ScaleToDPI ? UserInterface.GetUIScale() : 1));
+            listWidget.LocalRect = new Rect(temp.x, dropUp ? -height : temp.y, temp.width + sizeHack, height);
 
             foreach (var item in listWidget.Children)
             {

@@ -155,10 +155,9 @@ namespace Crucible.UI.Widgets
                     {
                         rtn.Size.x   += measured_width;
                         rtn.Size.y    = Mathf.Max(rtn.Size.y, chunk.Rect.height);
-                        // Chunk x is absolute (includes DrawRect.x), while DrawGUI adds
-                        // line.Offset on top, so offsets are applied twice horizontally relative
-                        // to the cursor.
-                        chunk.Rect.x  = cursor.x + (rtn.Chunks.Count == 0 ? 0 : measureBuffer);
+                        // Chunk x is measured from the line's start (plus DrawRect.x), because
+                        // DrawGUI adds line.Offset, which holds the padding and content offset.
+                        chunk.Rect.x  = cursor.x - start.x + (rtn.Chunks.Count == 0 ? 0 : measureBuffer);
                         chunk.Rect.x += DrawRect.x;
                         chunk.Rect.y += DrawRect.y;
                         rtn.Chunks.Add(chunk);
@@ -204,8 +203,8 @@ namespace Crucible.UI.Widgets
 
         /// <summary>
         /// Lays out at the given width and returns the span between the topmost and bottommost
-        /// chunk tops; chunk heights are not included, so a single line returns 0. Also overwrites
-        /// the cached lines.
+        /// chunk tops; chunk heights are not included, so a single line, or no text, returns 0.
+        /// Also overwrites the cached lines.
         /// </summary>
         public float ComputeHeight(float width)
         {
@@ -236,7 +235,7 @@ namespace Crucible.UI.Widgets
                 }
             }
 
-            return max - min;
+            return max < min ? 0 : max - min;
         }
 
         /// <summary>

@@ -111,6 +111,9 @@ namespace Crucible.UI.Widgets
                     // repeated value.
                     optionIndexMap[optionValues[i]] = i;
                 }
+                // The selection follows Value into the new options.
+                int index;
+                selection = optionIndexMap.TryGetValue(this.value ?? "", out index) ? index : -1;
             }
         }
 

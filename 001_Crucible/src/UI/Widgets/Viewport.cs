@@ -167,13 +167,16 @@ namespace Crucible.UI.Widgets {
 			var bounds = ScreenRect;
 			size = new Vector2(bounds.width, ScreenRect.height) * texture_scale;
 				
-			// The texture is remade only on a size change. Sizes are clamped to at least 1 so the
-			// RenderTexture never has a zero dimension, and with no camera no texture is created.
-			if (image == null || size.x != cachedSize.x || size.y != cachedSize.y) {
+			// The texture is remade only on a size change, and the old one destroyed. Sizes are
+			// clamped to at least 1, before they are compared, so the RenderTexture never has a
+			// zero dimension, and with no camera no texture is created.
+			if (image == null || Mathf.Max(1.0f, size.x) != cachedSize.x || Mathf.Max(1.0f, size.y) != cachedSize.y) {
 				cachedSize.x = Mathf.Max(1.0f, size.x);
 				cachedSize.y = Mathf.Max(1.0f, size.y);
 				
 				if (camera != null) {
+					if (image != null)
+						Destroy(image);
 					image = new RenderTexture((int)cachedSize.x, (int)cachedSize.y, 24, RenderTextureFormat.ARGB32);
 					if (enable_filtering) {
 						image.filterMode = FilterMode.Bilinear;
