@@ -86,89 +86,88 @@ public class Highlighter : MonoBehaviour
 
 	private void Start()
 	{
-		IEnumerable<Renderer> enumerable;
+		IEnumerable<Renderer> targetRenderers;
 		// An empty Targets array means every child renderer is collected. Targets must not be
 		// null.
 		if (this.Targets.Length == 0)
 		{
-			var componentsInChildren = GetComponentsInChildren<Renderer>();
-			enumerable = componentsInChildren;
+			targetRenderers = GetComponentsInChildren<Renderer>();
 		}
 		else
 		{
-			enumerable = this.Targets.SelectMany(t => t.GetComponentsInChildren<Renderer>());
+			targetRenderers = this.Targets.SelectMany(t => t.GetComponentsInChildren<Renderer>());
 		}
-		foreach (Renderer renderer in enumerable)
+		foreach (Renderer renderer in targetRenderers)
 		{
 			// Reading renderer.materials gives per-renderer instances, so the swaps below affect
 			// only this object.
 			Material[] materials = renderer.materials;
-			Pair<Material>[] array = new Pair<Material>[materials.Length];
-			Material[] array2 = new Material[materials.Length];
-			Material[] array3 = new Material[materials.Length];
+			Pair<Material>[] highlightPairs = new Pair<Material>[materials.Length];
+			Material[] warningSet = new Material[materials.Length];
+			Material[] glowySet = new Material[materials.Length];
 			for (int i = 0; i < materials.Length; i++)
 			{
-				Material material = materials[i];
-				Material material2 = materials[i];
-				Material material3 = materials[i];
+				Material highlight = materials[i];
+				Material warning = materials[i];
+				Material glowy = materials[i];
 				// Only Diffuse and Specular materials, or any material under an Area, get
 				// replacement copies. Others keep the same material in all three slots, so
 				// swapping changes nothing for them.
 				if (materials[i].shader.name == "Diffuse" || materials[i].shader.name == "Specular" || GetComponent<Area>() != null)
 				{
-					material = new Material(materials[i]);
-					material2 = new Material(materials[i]);
-					material3 = new Material(materials[i]);
+					highlight = new Material(materials[i]);
+					warning = new Material(materials[i]);
+					glowy = new Material(materials[i]);
 
-					if(material.shader.name == "Transparent/Diffuse"){
-						material2.shader = Shader.Find("GrayscaleLolTransparent");
-						material3.shader = Shader.Find("GrayscaleLolTransparent");
+					if(highlight.shader.name == "Transparent/Diffuse"){
+						warning.shader = Shader.Find("GrayscaleLolTransparent");
+						glowy.shader = Shader.Find("GrayscaleLolTransparent");
 					}else{
-						material2.shader = Shader.Find("GrayscaleLol");
-						material3.shader = Shader.Find("GrayscaleLol");
+						warning.shader = Shader.Find("GrayscaleLol");
+						glowy.shader = Shader.Find("GrayscaleLol");
 					}
 
 					// The pulsing shaders blend from _OtherColor at _Level 0 to the main color at
 					// _Level 1.
-					material2.SetColor("_OtherColor", material2.color);// original color
-					material2.color = this.WarningColor; // target color
-					material3.SetColor("_OtherColor", material3.color);
-					material3.color = this.GlowyColor;
+					warning.SetColor("_OtherColor", warning.color);// original color
+					warning.color = this.WarningColor; // target color
+					glowy.SetColor("_OtherColor", glowy.color);
+					glowy.color = this.GlowyColor;
 
-					material2.SetFloat("_Level", 0f);
-					material3.SetFloat("_Level", 0f);
+					warning.SetFloat("_Level", 0f);
+					glowy.SetFloat("_Level", 0f);
 					// Transparent materials never get the outline shader. They fall to the
 					// flat-color branch.
-					if (OutlineOnly && !material.shader.name.Contains("Transparent"))
+					if (OutlineOnly && !highlight.shader.name.Contains("Transparent"))
 					{
-						material.shader = Highlighter.HighlightShader;
-						material.SetColor("_OutlineColor", this.highlightColor);
+						highlight.shader = Highlighter.HighlightShader;
+						highlight.SetColor("_OutlineColor", this.highlightColor);
 						// Outline width scales with field of view. For example, width 1 at fov 60
 						// gives 60 / 15000 = 0.004.
-						material.SetFloat("_Outline", this.OutlineWidth * Camera.mainCamera.fov / 15000f);
+						highlight.SetFloat("_Outline", this.OutlineWidth * Camera.mainCamera.fov / 15000f);
 						if (!this.RetainDiffuse)
 						{
-							material.color = Color.white;
+							highlight.color = Color.white;
 						}
 					}
 					else
 					{
 						// Removing the texture leaves a flat fill of the highlight color.
-						material.mainTexture = null;
-						material.color = this.highlightColor;
+						highlight.mainTexture = null;
+						highlight.color = this.highlightColor;
 					}
 				}
 				// First is the original material and Second is the highlight copy. Update compares
 				// them to find the copies it should retune.
-				array[i] = new Pair<Material>(materials[i], material);
-				array2[i] = material2;
-				array3[i] = material3;
+				highlightPairs[i] = new Pair<Material>(materials[i], highlight);
+				warningSet[i] = warning;
+				glowySet[i] = glowy;
 			}
 			// Add throws if the same renderer is collected twice, for example from overlapping
 			// Targets.
-			this.renderers.Add(renderer, array);
-			this.warningMaterials.Add(renderer, array2);
-			this.glowyMaterials.Add(renderer, array3);
+			this.renderers.Add(renderer, highlightPairs);
+			this.warningMaterials.Add(renderer, warningSet);
+			this.glowyMaterials.Add(renderer, glowySet);
 		}
 	}
 
@@ -272,7 +271,7 @@ public class Highlighter : MonoBehaviour
 				{
 					// _Level oscillates between 0 and 1 once per second. It is 0.5 at t = 0 and 1
 					// at t = 0.25.
-					material.SetFloat("_Level", Mathf.Sin(Time.time * 3.1415927f * 2f) / 2f + 0.5f);
+					material.SetFloat("_Level", Mathf.Sin(Time.time * Mathf.PI * 2f) / 2f + 0.5f);
 				}
 				
 			}
@@ -284,7 +283,7 @@ public class Highlighter : MonoBehaviour
 			{
 				foreach (var material in keyValuePair.Value)
 				{
-					material.SetFloat("_Level", Mathf.Sin(Time.time * 3.1415927f * 2f) / 2f + 0.5f);
+					material.SetFloat("_Level", Mathf.Sin(Time.time * Mathf.PI * 2f) / 2f + 0.5f);
 				}
 			}
 		}
@@ -295,19 +294,19 @@ public class Highlighter : MonoBehaviour
 		{
 			foreach (var keyValuePair in this.renderers)
 			{
-				foreach (var material in keyValuePair.Value)
+				foreach (var pair in keyValuePair.Value)
 				{
-					if (material.First != material.Second)
+					if (pair.First != pair.Second)
 					{
 						if (OutlineOnly)
 						{
-							material.Second.SetFloat("_Outline",
+							pair.Second.SetFloat("_Outline",
 								OutlineWidth * Camera.main.fov / 15000f);
-							material.Second.SetColor("_OutlineColor", this.highlightColor);
+							pair.Second.SetColor("_OutlineColor", this.highlightColor);
 						}
 						else
 						{
-							material.Second.color = this.highlightColor;
+							pair.Second.color = this.highlightColor;
 						}
 					}
 				}
