@@ -49,7 +49,7 @@ public class IncidentMarker : MonoBehaviour
 		{
             var incident = incidents[i];
             var toggle = ui.GetWidget<Toggle>(string.Format("IncidentToggle[{0}]", i));
-            toggle.Text = incident.Type.ToString() +
+            toggle.Text = incident.Type +
                 string.Format(" ({0} hour{1})", incident.NextEnergyCost, incident.NextEnergyCost == 1 ? string.Empty : "s");
             var r = toggle.LocalRect;
             // Stacks the toggles vertically with a 6 px gap. For example, a 20 px row at i = 2 is
@@ -59,11 +59,10 @@ public class IncidentMarker : MonoBehaviour
             var j = i;
             toggle.Changed += state =>
             {
-                var t = toggle;
                 ui.enabled = false;
                 if (state)
                 {
-                    BeginIncidentInvestigation(incident, () => { t.Visible = false; });
+                    BeginIncidentInvestigation(incident, () => { toggle.Visible = false; });
 
                     for (var h = 0; h < this.incidents.Count; h++)
                     {
