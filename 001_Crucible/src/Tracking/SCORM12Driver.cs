@@ -233,7 +233,7 @@ namespace Crucible.Tracking
             SCORMData.Fields.Clear();
             // Fields are split on U+FDD0 and key from value on U+FDD1. Empty pieces, such as one
             // from a leading separator, are skipped.
-            string[] dataFields = ((string)data).Split('\uFDD0'); // This is a character we know the js serializer will not use.
+            string[] dataFields = data.Split('\uFDD0'); // This is a character we know the js serializer will not use.
             foreach (string fieldpair in dataFields)
             {
                 string[] pair = fieldpair.Split('\uFDD1');

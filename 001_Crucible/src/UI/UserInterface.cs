@@ -205,36 +205,35 @@ namespace Crucible.UI
                     inf.Widget = w;
                     inf.Event = evt;
                     inf.UI = this;
-                    // HandlerInfo is a struct, so inf1 is a copy; its Handler field is set on this
-                    // copy, and the broadcaster receives the copy before Handler is set.
-                    HandlerInfo inf1 = inf;
 
                     var eventHandlerType = evt.EventHandlerType;
                     MethodInfo eventInvokeMethod = eventHandlerType.GetMethod("Invoke");
                     ParameterInfo[] eventInvokeParams = eventInvokeMethod.GetParameters();
 
-                    var broadcaster = new WidgetEventBroadcaster() { Handler = inf1 };
+                    // HandlerInfo is a struct, so the broadcaster receives a copy made before
+                    // Handler is set.
+                    var broadcaster = new WidgetEventBroadcaster() { Handler = inf };
 
                     // Only events with zero or one parameter can be forwarded, since SendMessage
                     // carries at most one argument; others are skipped.
                     if (eventInvokeParams.Length == 0)
                     {
-                        inf1.Handler = Delegate.CreateDelegate(eventHandlerType, broadcaster, "Go0");
+                        inf.Handler = Delegate.CreateDelegate(eventHandlerType, broadcaster, "Go0");
                     }
                     else if (eventInvokeParams.Length == 1)
                     {
                         var paramType = eventInvokeParams[0].ParameterType;
                         var genericMethod = typeof(WidgetEventBroadcaster).GetMethod("Go1");
                         var specificMethod = genericMethod.MakeGenericMethod(new[] { paramType });
-                        inf1.Handler = Delegate.CreateDelegate(eventHandlerType, broadcaster, specificMethod);
+                        inf.Handler = Delegate.CreateDelegate(eventHandlerType, broadcaster, specificMethod);
                     }
                     else
                     {
                         continue;
                     }
 
-                    evt.AddEventHandler(w, inf1.Handler);
-                    handlerInfo.Add(inf1);
+                    evt.AddEventHandler(w, inf.Handler);
+                    handlerInfo.Add(inf);
                 }
             }
 
