@@ -384,7 +384,7 @@ namespace Crucible.UI
 			if (tw == null)
 				throw new System.Exception("Requested widget '"+name+"' as type '"+typeof(T).Name+"' but it is of type '"+w.Target.GetType().Name+"'");
 
-			return (w.Target as T);
+			return tw;
 		}
 
 		/// <summary>

@@ -120,11 +120,10 @@ namespace Crucible.UI {
 		public Rect DrawRect {
 			get {
 				if(Parent != null) {
-					Rect r = ScreenRect;
 					// The offset comes from the parent's ChildOffset, not this widget's own;
 					// ChildOffset shifts children without moving the widget itself.
 					return new Rect(
-						r.x + Parent.ChildOffset.x,
+						ScreenRect.x + Parent.ChildOffset.x,
 						ScreenRect.y + Parent.ChildOffset.y,
 						ScreenRect.width,
 						ScreenRect.height
@@ -476,7 +475,7 @@ namespace Crucible.UI {
 
 		public void ForceRecursiveUpdate() {
 			// Every widget in the subtree stores the real screen size, not only the root.
-			lastKnownScreenSize = new Vector2((float)Screen.width, (float)Screen.height);
+			lastKnownScreenSize = new Vector2(Screen.width, Screen.height);
 			ComputeScreenRect();
 			OnResize();
 			Update();
