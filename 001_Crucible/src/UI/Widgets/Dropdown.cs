@@ -52,7 +52,7 @@ namespace Crucible.UI.Widgets
         /// <summary>
         /// One row's height; also used as the nub button's width, making the nub square.
         /// </summary>
-        private float sizeHack {
+        private float rowHeight {
             get { return DrawRect.height; }
         }
 
@@ -145,8 +145,8 @@ namespace Crucible.UI.Widgets
             listWidget.VAlign  = dropUp ? VerticalAlignment.Bottom : VerticalAlignment.Top;
             listWidget.Style   = listStyle;
             listWidget.LocalRect = dropUp
-                ? new Rect(0, options.Count * -sizeHack, 0, options.Count * sizeHack)
-                : new Rect(0, 0, 0, options.Count * sizeHack);
+                ? new Rect(0, options.Count * -rowHeight, 0, options.Count * rowHeight)
+                : new Rect(0, 0, 0, options.Count * rowHeight);
 
             float count = 0;
             foreach (var option_in in options)
@@ -162,15 +162,15 @@ namespace Crucible.UI.Widgets
                                              Value        = option;
                                              listVisible = false;
                                          });
-                button.LocalRect = new Rect(0, count, 0, sizeHack);
-                count += sizeHack;
+                button.LocalRect = new Rect(0, count, 0, rowHeight);
+                count += rowHeight;
                 listWidget.AddChild(button);
             }
             var temp = listWidget.LocalRect;
             temp.width = width;
-            listWidget.ViewRect  = new Rect(temp.x, temp.y, width, options.Count * sizeHack);
+            listWidget.ViewRect  = new Rect(temp.x, temp.y, width, options.Count * rowHeight);
             var height = Mathf.Min(temp.height, maxListHeight * (ScaleToDPI ? UserInterface.GetUIScale() : 1));
-            listWidget.LocalRect = new Rect(temp.x, dropUp ? -height : temp.y, temp.width + sizeHack, height);
+            listWidget.LocalRect = new Rect(temp.x, dropUp ? -height : temp.y, temp.width + rowHeight, height);
 
             foreach (var item in listWidget.Children)
             {
@@ -185,7 +185,7 @@ namespace Crucible.UI.Widgets
         public override void DrawGUI()
         {
             var area     = new Rect(DrawRect.x, DrawRect.y, DrawRect.width - DrawRect.height, DrawRect.height);
-            var nubarea  = new Rect(DrawRect.x + DrawRect.width - sizeHack, DrawRect.y, DrawRect.height, DrawRect.height);
+            var nubarea  = new Rect(DrawRect.x + DrawRect.width - rowHeight, DrawRect.y, DrawRect.height, DrawRect.height);
 
             string val;
 

@@ -113,7 +113,7 @@ namespace Crucible.UI.Widgets
             Vector2 start = new Vector2(cursor.x, cursor.y);
             BlockStyle previous_chunk_style = default_style;
 
-            var rtn = new Line()
+            var current_line = new Line()
             {
                 Offset = cursor,
             };
@@ -127,22 +127,22 @@ namespace Crucible.UI.Widgets
                     // Word gap is the width of an "i" in the previous chunk's style; "." and ","
                     // get no gap so they sit against the preceding word.
                     float measureBuffer = 0;
-                    if (rtn.Chunks.Count > 0 && chunk.Text != "." && chunk.Text != ",")
-                        measureBuffer = rtn.Chunks[rtn.Chunks.Count - 1].Style.Style.CalcSize(new GUIContent("i")).x;
+                    if (current_line.Chunks.Count > 0 && chunk.Text != "." && chunk.Text != ",")
+                        measureBuffer = current_line.Chunks[current_line.Chunks.Count - 1].Style.Style.CalcSize(new GUIContent("i")).x;
 
 
                     float measured_width = chunk.Rect.width + measureBuffer;
 
                     // On wrap the gap is dropped, because the first chunk of a line is placed at
                     // the cursor with no leading space.
-                    if (rtn.Chunks.Count > 0 && rtn.Size.x + measured_width > draw_width)
+                    if (current_line.Chunks.Count > 0 && current_line.Size.x + measured_width > draw_width)
                     {
-                        cursor.y += rtn.Size.y;
+                        cursor.y += current_line.Size.y;
                         cursor.x = start.x;
                         measured_width -= measureBuffer;
-                        lines.Add(rtn);
+                        lines.Add(current_line);
 
-                        rtn = new Line()
+                        current_line = new Line()
                         {
                             Offset = new Vector2(cursor.x, cursor.y)
                         };
@@ -151,34 +151,34 @@ namespace Crucible.UI.Widgets
                     // After a wrap the new line is empty, so this is always true then; the chunk
                     // is only skipped if it did not wrap and did not fit, which the condition
                     // above rules out.
-                    if (rtn.Chunks.Count == 0 || rtn.Size.x + measured_width <= draw_width)
+                    if (current_line.Chunks.Count == 0 || current_line.Size.x + measured_width <= draw_width)
                     {
-                        rtn.Size.x   += measured_width;
-                        rtn.Size.y    = Mathf.Max(rtn.Size.y, chunk.Rect.height);
+                        current_line.Size.x   += measured_width;
+                        current_line.Size.y    = Mathf.Max(current_line.Size.y, chunk.Rect.height);
                         // Chunk x is measured from the line's start (plus DrawRect.x), because
                         // DrawGUI adds line.Offset, which holds the padding and content offset.
-                        chunk.Rect.x  = cursor.x - start.x + (rtn.Chunks.Count == 0 ? 0 : measureBuffer);
+                        chunk.Rect.x  = cursor.x - start.x + (current_line.Chunks.Count == 0 ? 0 : measureBuffer);
                         chunk.Rect.x += DrawRect.x;
                         chunk.Rect.y += DrawRect.y;
-                        rtn.Chunks.Add(chunk);
+                        current_line.Chunks.Add(chunk);
                         cursor.x += measured_width;
                     }
                 }
 
                 // An empty raw line (from consecutive <br>) still advances by 85% of the last
                 // style's line height, so blank lines keep some height.
-                cursor.y += Mathf.Max(rtn.Size.y, previous_chunk_style.Style.lineHeight * 0.85f);
+                cursor.y += Mathf.Max(current_line.Size.y, previous_chunk_style.Style.lineHeight * 0.85f);
                 cursor.x  = start.x;
-                lines.Add(rtn);
+                lines.Add(current_line);
 
-                rtn = new Line()
+                current_line = new Line()
                 {
                     Offset = new Vector2(cursor.x, cursor.y)
                 };
             }
             // The trailing empty line is always appended, so LineCount is one more than the number
             // of raw lines.
-            lines.Add(rtn);
+            lines.Add(current_line);
         }
 
 
