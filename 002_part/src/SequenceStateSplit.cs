@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Random = System.Random;
 
 public class SequenceStateSplit : MonoBehaviour {
 

@@ -28,12 +28,12 @@ namespace Crucible.Tracking
 		/// and Close set the driver to null instead.
 		/// </summary>
 		private static Driver driver = new NullDriver();
+		private static Action<bool> onReady;
+
 		/// <summary>
 		/// The static constructor creates a hidden GameObject that carries the wrapper component,
 		/// so messages such as Commit and Close have a receiver.
 		/// </summary>
-		private static Action<bool> onReady;
-
 		static Tracker()
 		{
 			// Add an underlying interface mapping to run the periodic commit
