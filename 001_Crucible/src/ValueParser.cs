@@ -279,20 +279,17 @@ namespace Crucible
 
         public static string ToString(Rect r)
         {
-            string s = string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", r.x, r.y, r.width, r.height);
-            return s;
+            return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", r.x, r.y, r.width, r.height);
         }
 
         public static string ToString(RectOffset r)
         {
-            string s = "" + r.left + " " + r.right + " " + r.top + " " + r.bottom;
-            return s;
+            return r.left + " " + r.right + " " + r.top + " " + r.bottom;
         }
 
         public static string ToString(Vector2 v)
         {
-            string s = string.Format(CultureInfo.InvariantCulture, "{0} {1}", v.x, v.y);
-            return s;
+            return string.Format(CultureInfo.InvariantCulture, "{0} {1}", v.x, v.y);
         }
 
         public static string ToString(Color c)

@@ -231,26 +231,22 @@ public class ValueConverter {
     }
     public static string ToString(Rect r) {
         // The floats are written with a decimal point, as ToRect reads them.
-        string value = string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", r.x, r.y, r.width, r.height);
-        return value;
+        return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", r.x, r.y, r.width, r.height);
     }
     public static string ToString(RectOffset r) {
         // This writes left right top bottom, but ToRectOffset passes the four numbers to the
         // RectOffset constructor in the order they are read, so a round trip only keeps them if
         // that constructor takes the same order.
-        string value = r.left+" "+r.right+" "+r.top+" "+r.bottom;
-        return value;
+        return r.left+" "+r.right+" "+r.top+" "+r.bottom;
     }
     public static string ToString(Vector2 v) {
-        string value = string.Format(CultureInfo.InvariantCulture, "{0} {1}", v.x, v.y);
-        return value;
+        return string.Format(CultureInfo.InvariantCulture, "{0} {1}", v.x, v.y);
     }
     public static string ToString(Color c) {
         Func<float, int> h = (float x) => { return (int)(x * 255.0f); };
         // The output puts alpha first, as #aarrggbb, matching how ToColor reads eight digits; the
         // cast truncates, so a channel of 0.5 is written as 7f.
-        string value = string.Format("#{0:x2}{1:x2}{2:x2}{3:x2}", h(c.a), h(c.r), h(c.g), h(c.b));
-        return value;
+        return string.Format("#{0:x2}{1:x2}{2:x2}{3:x2}", h(c.a), h(c.r), h(c.g), h(c.b));
     }
     public static string ToString(object v) {
         if (v is Rect) {
