@@ -6,7 +6,7 @@ const fs = require('node:fs');
 const path = require('node:path');
 const vm = require('node:vm');
 
-const resources = path.join(__dirname, '..', '..', '001_Crucible', 'Resources');
+const resources = path.join(__dirname, '..', '..', 'Crucible', 'Resources');
 const scripts = ['Web/Crucible-API.js', 'Tracking/SCORM12-API-ancient.js']
 	.map((name) => fs.readFileSync(path.join(resources, name), 'utf8'));
 
