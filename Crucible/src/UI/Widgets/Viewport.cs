@@ -162,7 +162,7 @@ namespace Crucible.UI.Widgets {
 		}
 		
 		void CacheSize() {
-			Vector2 size = new Vector2(ScreenRect.width, ScreenRect.height) * texture_scale;
+			Vector2 size = ScreenRect.GetSize() * texture_scale;
 				
 			// The texture is remade only on a size change, and the old one destroyed. Sizes are
 			// clamped to at least 1, before they are compared, so the RenderTexture never has a
